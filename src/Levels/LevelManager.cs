@@ -126,9 +126,9 @@ namespace Levels
         void LevelUp()
         {
             currentLevel++;
-            // E.g. going to level 2: the interval goes from 100 to 300 and the threshold from 100
-            // to 400.
-            currentInterval += xpScaling[currentLevel];
+            // E.g. going to level 2: the interval goes from 100 to 200 and the threshold from 100
+            // to 300.
+            currentInterval = xpScaling[currentLevel];
             xpToNextLevel += currentInterval;
             SavePlayerPrefs();
             // A zero gain checks again, so a large XP gain can climb more than one level at once.
@@ -180,8 +180,8 @@ namespace Levels
         public void UpdateXpBar()
         {
             int remain = xpToNextLevel - currentXp;
-            // XP already gained within this level, e.g. XP 250 with a threshold of 400 and an
-            // interval of 300 gives 150, so the bar is half full.
+            // XP already gained within this level, e.g. XP 200 with a threshold of 300 and an
+            // interval of 200 gives 100, so the bar is half full.
             xpThisLevel = currentInterval - remain;
             float ratio = (float)xpThisLevel / (float)currentInterval;
             GameObject xpBar = GameObject.Find("Experience");
