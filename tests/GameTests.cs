@@ -60,6 +60,16 @@ public class GameTests
     static T Unbroken<T>() where T : Bumper =>
         Object.FindObjectsOfType<T>().FirstOrDefault(b => b.GetType() == typeof(T) && b.GetComponent<CircleCollider2D>().enabled);
 
+    /// <summary>Breaks a star and waits for the next row, made with more than one ball in play.</summary>
+    static int KickUp(out DirectionalPaddle paddle)
+    {
+        Board();
+        Break(Wait<BumperStar>());
+        paddle = Get<DirectionalPaddle>("Middle");
+        for (int i = 0; i < 100 && !paddle.invincible; i++) Run("wait 0.1");
+        return GameObject.FindGameObjectsWithTag("Ball").Length;
+    }
+
     // Job 1
     [Fact]
     public void MainMenuShowsScoresAndOpensScenesAfterHalfASecond()
@@ -266,11 +276,7 @@ public class GameTests
     [Fact]
     public void KickedUpModeLastsOneRowPerBallThenThePaddleIsBack()
     {
-        Board();
-        Break(Wait<BumperStar>());
-        int balls = GameObject.FindGameObjectsWithTag("Ball").Length;
-        DirectionalPaddle paddle = Get<DirectionalPaddle>("Middle");
-        for (int i = 0; i < 100 && !paddle.invincible; i++) Run("wait 0.1");
+        int balls = KickUp(out DirectionalPaddle paddle);
         Assert.True(paddle.invincible);
         Assert.Equal(1.25f, paddle.transform.localScale.x, 3);
         Assert.True(Active("Middle", 2));
@@ -281,7 +287,7 @@ public class GameTests
         Program.Touch("hit", GameObject.FindGameObjectsWithTag("Laser")[0], bumper.gameObject);
         Assert.Equal(health - 1, bumper.Health);
 
-        Run("wait " + (balls - 1.1f));
+        Run(FormattableString.Invariant($"wait {balls - 1.1f}"));
         Assert.True(paddle.invincible);
         Assert.Equal(1.25f, paddle.transform.localScale.x, 3);
         Run("wait 1");
@@ -297,12 +303,8 @@ public class GameTests
     [Fact]
     public void KickedUpModeRestartedWithinTheSecondKeepsInvincibility()
     {
-        Board();
-        Break(Wait<BumperStar>());
-        int balls = GameObject.FindGameObjectsWithTag("Ball").Length;
-        DirectionalPaddle paddle = Get<DirectionalPaddle>("Middle");
-        for (int i = 0; i < 100 && !paddle.invincible; i++) Run("wait 0.1");
-        Run("wait " + (balls - 0.7f));
+        int balls = KickUp(out DirectionalPaddle paddle);
+        Run(FormattableString.Invariant($"wait {balls - 0.7f}"));
         foreach (GameObject row in GameObject.FindGameObjectsWithTag("GridRow")) Program.Touch("enter", row, GameObject.Find("KillZone"));
         Run("wait 1");
         Assert.True(paddle.invincible);
