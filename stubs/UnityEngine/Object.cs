@@ -245,9 +245,7 @@ namespace UnityEngine
 
         public void StartCoroutine(string methodName, object value = null)
         {
-            MethodInfo m = Engine.Method(GetType(), methodName);
-            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            Engine.Step(new Engine.Routine(this, methodName, routine, 0));
+            Engine.Step(new Engine.Routine(this, methodName, (IEnumerator)Engine.Send(this, methodName, value), 0));
         }
 
         public void StopCoroutine(string methodName) => Engine.routines.RemoveAll(r => r.script == this && r.name == methodName);
