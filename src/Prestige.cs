@@ -106,12 +106,12 @@ public class Prestige : MonoBehaviour
     void LoadSelected()
     {
         GameObject[] borders = GameObject.FindGameObjectsWithTag("Border");
-        string Sstr = PlayerPrefs.GetString("Selected");
+        string selected = PlayerPrefs.GetString("Selected");
 
         foreach (GameObject border in borders)
         {
             // Hides every border except the one under the saved slot.
-            if (border.transform.parent.name != Sstr)
+            if (border.transform.parent.name != selected)
             {
                 border.gameObject.SetActive(false);
             }
@@ -121,7 +121,7 @@ public class Prestige : MonoBehaviour
     void SaveUnlocked(GameObject slot)
     {
         GameObject locked = slot.transform.GetChild(0).gameObject;
-        GameObject button2 = slot.transform.GetChild(2).gameObject;
+        GameObject skin = slot.transform.GetChild(2).gameObject;
         GameObject unlocked = slot.transform.GetChild(3).gameObject;
 
         LevelManager level = LevelManager.Instance;
@@ -129,8 +129,8 @@ public class Prestige : MonoBehaviour
         RequirementText();
 
         locked.SetActive(false);
-        // The second child appears 0.3 seconds after the unlock.
-        StartCoroutine("DelayUnlock", button2);
+        // The skin appears 0.3 seconds after the unlock.
+        StartCoroutine("DelayUnlock", skin);
         unlocked.SetActive(true);
 
         PlayerPrefs.SetString(slot.name, string.Empty); //holds a blank value, key == slot number that the player unlocked
