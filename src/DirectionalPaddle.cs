@@ -30,7 +30,7 @@ public class DirectionalPaddle : MonoBehaviour
         }
         else
         {
-            for (int i = 1; i < 10; i++)
+            for (int i = 1; i < Prestige.MAX_PADDLES; i++)
             {
                 // "Selected" holds a slot name from 1 to 9; any other number shows no skin, and
                 // text that is not a number throws.

@@ -312,7 +312,7 @@ public class RowGenerator : MonoBehaviour
         // Two XP per second plus the score: 90 s with 300 points gives 480.
         int xp = (int)(sessionEnd * 2 + scoreTab.Score);
 
-        if(LevelManager.Instance.CurrentLevel < 10){
+        if(LevelManager.Instance.CurrentLevel < LevelManager.MAX_LEVEL){
             LevelManager.Instance.AddXp(xp);
         }
         UploadToAnalytics();

@@ -21,7 +21,7 @@ public class Title : MonoBehaviour {
         Invoke("Delay", .5f);
 
         // The exclamation is shown at level 10 unless keys "1" to "9" are all saved.
-        if(Levels.LevelManager.Instance.currentLevel == 10 && !MaxPrestige){
+        if(Levels.LevelManager.Instance.currentLevel == Levels.LevelManager.MAX_LEVEL && !MaxPrestige){
             exclamation.SetActive(true);
         }else{
             exclamation.SetActive(false);
