@@ -56,18 +56,18 @@ public class RowGenerator : MonoBehaviour
 
     private void Update()
     {
-        // Rows with no bumper left are removed. slots was fetched before Destroy, so generation
+        // Rows with no bumper left are removed. rows was fetched before Destroy, so generation
         // restarts the frame after the last row goes.
-        GameObject[] slots = GameObject.FindGameObjectsWithTag("GridRow");
+        GameObject[] rows = GameObject.FindGameObjectsWithTag("GridRow");
 
 		//Destroy Empty Rows;
-		for(int i = 0; i < slots.Length; i++){
-			if(slots[i].transform.GetComponentInChildren<Bumper>() == null){
-				Destroy(slots[i].gameObject);
+		for(int i = 0; i < rows.Length; i++){
+			if(rows[i].transform.GetComponentInChildren<Bumper>() == null){
+				Destroy(rows[i].gameObject);
 			}
 		}
 
-        if (slots.Length == 0)
+        if (rows.Length == 0)
         {
 			// Stopping first keeps a single GenerateRow chain running, since each run starts the
 			// next one itself.
@@ -140,9 +140,9 @@ public class RowGenerator : MonoBehaviour
 
 	//Create a line of Bumpers 
 	private void CreateRow(){ 
-		GameObject slot = Instantiate(gridRow, transform.position, transform.rotation);
+		GameObject row = Instantiate(gridRow, transform.position, transform.rotation);
 
-		Transform[] children = slot.GetComponentsInChildren<Transform>();
+		Transform[] children = row.GetComponentsInChildren<Transform>();
 
 
 		// Index 0 is the row's own Transform. Half the slots stay empty, and a filled one is a
@@ -179,9 +179,9 @@ public class RowGenerator : MonoBehaviour
     {
         grid.transform.position = gridStartPos;
 
-        GameObject[] slots = GameObject.FindGameObjectsWithTag("GridRow");
+        GameObject[] rows = GameObject.FindGameObjectsWithTag("GridRow");
 
-        foreach(GameObject row in slots)
+        foreach(GameObject row in rows)
         {
             row.transform.SetParent(grid.transform);
         }
