@@ -1,5 +1,5 @@
-// One test for each job in GAME.md, run through the scenes that the example builds, then tests of the rules
-// that the jobs rest on, grouped with their job.
+// One test for each of the game's jobs, run through the scenes that the example builds, then tests of the
+// rules that the jobs rest on, grouped with their job.
 using System;
 using System.IO;
 using System.Linq;
@@ -70,7 +70,7 @@ public class GameTests
         return GameObject.FindGameObjectsWithTag("Ball").Length;
     }
 
-    // Job 1
+    // Main menu
     [Fact]
     public void MainMenuShowsScoresAndOpensScenesAfterHalfASecond()
     {
@@ -96,7 +96,7 @@ public class GameTests
         Assert.False(Object.FindObjectsOfType<Title>()[0].exclamation.activeSelf);
     }
 
-    // Job 2
+    // Level up for a rewarded ad
     [Fact]
     public void FinishedAdGrantsTheMissingXpAndSaysLvlUp()
     {
@@ -111,7 +111,7 @@ public class GameTests
         Assert.Contains("Level=Lvl 2 | Tap=Lvl Up!", line);
     }
 
-    // Job 3
+    // Experience and levels
     [Fact]
     public void XpRaisesLevelsAtCumulativeThresholdsUpToTenAndIsSaved()
     {
@@ -141,7 +141,7 @@ public class GameTests
         }
     }
 
-    // Job 4
+    // Prestige
     [Fact]
     public void PrestigeAtLevelTenUnlocksAndSelectsASlotAndResetsTheLevel()
     {
@@ -177,7 +177,7 @@ public class GameTests
         Assert.False(Active("1", 1));
     }
 
-    // Job 5
+    // Rows
     [Fact]
     public void RowsAreMadeSinkAndGoWhenNoBumperIsLeft()
     {
@@ -198,7 +198,7 @@ public class GameTests
         Assert.True(row == null);
     }
 
-    // Job 6
+    // Ball and paddle
     [Fact]
     public void BallLaunchesBouncesOffPaddleAndWallsAndBumpersKillThePaddle()
     {
@@ -234,7 +234,7 @@ public class GameTests
         Assert.StartsWith("Main Menu", Program.Touch("enter", middle, Object.FindObjectsOfType<Bumper>()[0].gameObject));
     }
 
-    // Job 7
+    // Bumpers and score
     [Fact]
     public void HitsBreakABumperOnceAndScoreFollowsTheBallsInPlay()
     {
@@ -272,7 +272,7 @@ public class GameTests
         }
     }
 
-    // Job 8
+    // Kicked-up mode
     [Fact]
     public void KickedUpModeLastsOneRowPerBallThenThePaddleIsBack()
     {
@@ -313,7 +313,7 @@ public class GameTests
         Assert.Equal(1.25f, paddle.transform.localScale.x, 3);
     }
 
-    // Job 9
+    // Game over
     [Fact]
     public void LastBallInTheKillZoneSavesTheScoreAddsXpAndEndsTheGame()
     {
@@ -342,7 +342,7 @@ public class GameTests
         Assert.Equal(4500, PlayerPrefs.GetInt("currentXp"));
     }
 
-    // Job 10
+    // Camera aspect
     [Fact]
     public void CameraPillarboxesAWiderScreenAndLetterboxesATallerOne()
     {
